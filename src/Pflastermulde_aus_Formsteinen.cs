@@ -48,13 +48,6 @@ namespace Subassembly
 					if (proxyTime < templateTime)
 						rebuild = true;
 				}
-				else
-				{
-					// An existing proxy with no template is not rebuilt or even loaded, so the
-					// method fields stay null and every instance call throws
-					// NullReferenceException.
-					return;
-				}
 			}
 
 			if (rebuild)
