@@ -70,8 +70,8 @@ namespace Subassembly
 
 		private static void InitializeMethods(string dllFile)
 		{
-			// Any load, lookup or construction failure is swallowed, so a bad proxy shows up later
-			// as a null reference in Draw or the Get methods.
+			// Any load, lookup or construction failure throws out of the static constructor with its
+			// cause, as a failed compile does.
 			try
 			{
 				Assembly proxyAssembly = Assembly.LoadFrom(dllFile);
@@ -84,8 +84,9 @@ namespace Subassembly
 				_GetOutputParametersMethod = proxyType.GetMethod("GetOutputParameters");
 				_subassemblyProxy = Activator.CreateInstance(proxyType);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				throw new ApplicationException("Failed to load proxy assembly!", ex);
 			}
 		}
 
